@@ -6,11 +6,9 @@ using Xamarin.Forms;
 using System;
 using Xamarin.Essentials;
 using SydaBex.Controls;
-using SydaBex.Helpers;
 using Xamarin.Forms.Xaml;
 using Com.OneSignal;
 using Com.OneSignal.Abstractions;
-using FFImageLoading.Cache;
 using SydaBex.Service;
 
 namespace SydaBex

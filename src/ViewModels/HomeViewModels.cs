@@ -6,10 +6,11 @@ using SydaBex.Service;
 using Xamarin.Forms;
 using System;
 using System.Threading.Tasks;
-using SydaBex.Utils;
 
 namespace SydaBex.ViewModels
 {
+    using DependencyService = Xamarin.Forms.DependencyService;
+
     /// <summary>
     /// Root view model for the home screen. It owns the four tab view models and the commands that
     /// load and refresh their data.

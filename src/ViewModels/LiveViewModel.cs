@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using SydaBex.Views;
-using SydaBex.Views.Popup;
 using System.ComponentModel;
 
 namespace SydaBex.ViewModels

@@ -11,6 +11,8 @@ using SydaBex.Views;
 
 namespace SydaBex.ViewModels
 {
+    using DependencyService = Xamarin.Forms.DependencyService;
+
     /// <summary>
     /// View model for the watch-history tab. It turns saved History rows into YoutubeItems for
     /// display and opens a video's details page on tap.

@@ -432,7 +432,7 @@ namespace SydaBex.ViewModels
                     Xamarin.Forms.DependencyService.Get<DependencyService.IOpenYoutubeNaviteView>().OpenDailymotion(Id);
                     break;
                 case "6":
-                    await PopupNavigation.Instance.PushAsync(new PlayerEmbedView(Id));
+                    await PopupNavigation.Instance.PushAsync(new DrivePlayerView(Id));
 
                     break;
             }

@@ -1,4 +1,3 @@
-using FFImageLoading.Forms.Args;
 using MvvmHelpers;
 using MvvmHelpers.Commands;
 using Acr.UserDialogs;
@@ -11,17 +10,15 @@ using Xamarin.Forms;
 using SydaBex.Views;
 using SydaBex.Services;
 using YoutubeExplode;
-using SydaBex.CustomControls;
 using SydaBex.Service;
 using SydaBex.Models;
 using System.Web;
 using YoutubeExplode.Playlists;
+using YoutubeExplode.Common;
 using YoutubeExplode.Videos.Streams;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;
 using System.Collections;
-using System.Security.Policy;
-using Plugin.MtAdmob;
 using SydaBex.ViewModels;
 
 namespace SydaBex.ViewModels
@@ -431,13 +428,13 @@ namespace SydaBex.ViewModels
 						var videoitem = new YoutubeItem
 						{
 							Author = categories.IconParental,
-                            Thumbnails = item.Thumbnails.MediumResUrl,
+                            Thumbnails = item.Thumbnails.GetWithHighestResolution().Url,
                             ChannelId = categories.IconEmissora,
 							Title = item.Title,
 							Description = item.Description,
 							Id = item.Id.Value,
 							MediaLink = MediaLink,
-                            Duration = item.Duration.Minutes + " Minutos",
+                            Duration = item.Duration?.Minutes + " Minutos",
 							AverageRating = item.Engagement.AverageRating,
 							LikeCount = item.Engagement.LikeCount,
 							ViewCount = item.Engagement.ViewCount,
@@ -462,7 +459,9 @@ namespace SydaBex.ViewModels
 		private async Task<List<YoutubeExplode.Videos.Video>> GetPlayList()
 		{
 			var youtube = new YoutubeClient();
-			var videos =  (await youtube.Playlists.GetVideosAsync(PlayList)).ToList();
+			var videos = new List<YoutubeExplode.Videos.Video>();
+			foreach (var playlistVideo in await youtube.Playlists.GetVideosAsync(PlayList))
+				videos.Add(await youtube.Videos.GetAsync(playlistVideo.Id));
 			 
 			return videos;
 

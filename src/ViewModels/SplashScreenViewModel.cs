@@ -9,6 +9,8 @@ using Xamarin.Forms;
 
 namespace SydaBex.ViewModels
 {
+    using DependencyService = Xamarin.Forms.DependencyService;
+
     /// <summary>
     /// Start-screen view model. Creating it schedules the move to the home view.
     /// </summary>

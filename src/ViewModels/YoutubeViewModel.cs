@@ -9,6 +9,7 @@ using YoutubeExplode;
 using YoutubeExplode.Playlists;
 using YoutubeExplode.Videos;
 using YoutubeExplode.Channels;
+using YoutubeExplode.Common;
 using SydaBex.Models;
 
 namespace SydaBex.ViewModels
@@ -54,9 +55,9 @@ namespace SydaBex.ViewModels
                     // of the video id.
                     var youtubeItem = new YoutubeItem
                     {
-                        Author = item.Author,
-                        Thumbnails = item.Thumbnails.MediumResUrl,
-                        ChannelId = item.ChannelId,
+                        Author = item.Author.ChannelTitle,
+                        Thumbnails = item.Thumbnails.GetWithHighestResolution().Url,
+                        ChannelId = item.Author.ChannelId,
                         Title = item.Title,
                         Description = item.Description,
                         Id = item.Id.Value
@@ -76,9 +77,11 @@ namespace SydaBex.ViewModels
 
             var playlistId = "PL3Hpjpr56ZlovlPejiNeZjzU5L8Oumphi";
 
-            var playlist = await youtubeListClient.Playlists.GetVideosAsync(playlistId);
+            var playlist = new List<YoutubeExplode.Videos.Video>();
+            foreach (var playlistVideo in await youtubeListClient.Playlists.GetVideosAsync(playlistId))
+                playlist.Add(await youtubeListClient.Videos.GetAsync(playlistVideo.Id));
 
-            return playlist.ToList();
+            return playlist;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using SydaBex.DependencyService;
 using Rg.Plugins.Popup.Animations;
 using FFImageLoading.Forms;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using SydaBex.Controls.FormsVideoLibrary;

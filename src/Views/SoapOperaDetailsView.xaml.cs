@@ -6,7 +6,6 @@ using GoogleCast.Models;
 using MvvmHelpers;
 using Newtonsoft.Json;
 using SydaBex.DependencyService;
-using SydaBex.Helpers;
 using SydaBex.Interface;
 using SydaBex.Models;
 using SydaBex.Services;

@@ -1,4 +1,3 @@
-using MonkeyCache.SQLite;
 using SydaBex.Models;
 using SydaBex.ViewModels;
 using System;

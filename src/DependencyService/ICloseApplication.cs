@@ -1,0 +1,7 @@
+namespace SydaBex.DependencyService
+{
+    public interface ICloseApplication
+    {
+        void CloseApp();
+    }
+}

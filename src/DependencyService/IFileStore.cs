@@ -1,0 +1,10 @@
+namespace SydaBex.DependencyService
+{
+    /// <summary>
+    /// Where the platform keeps the app's files.
+    /// </summary>
+    public interface IFileStore
+    {
+        string GetFilePath(string fileName);
+    }
+}

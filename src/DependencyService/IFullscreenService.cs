@@ -1,0 +1,9 @@
+namespace SydaBex.DependencyService
+{
+    public interface IFullscreenService
+    {
+        void EnterFullscreen();
+        void ExitFullscreen();
+        bool IsFullscreen();
+    }
+}

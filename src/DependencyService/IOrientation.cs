@@ -1,0 +1,8 @@
+namespace SydaBex.DependencyService
+{
+    public interface IOrientation
+    {
+        void RotateToLandscape();
+        void RotateToPortrait();
+    }
+}

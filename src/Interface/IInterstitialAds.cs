@@ -1,0 +1,7 @@
+namespace SydaBex.Interface
+{
+    public interface IInterstitialAds
+    {
+        void ShowAds();
+    }
+}

@@ -1,0 +1,7 @@
+namespace SydaBex.Interface
+{
+    public interface IUnityAndroidAds
+    {
+        void ShowAds();
+    }
+}

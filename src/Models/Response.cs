@@ -1,0 +1,9 @@
+namespace SydaBex.Models
+{
+    public class Response
+    {
+        public bool IsSuccess { get; set; }
+        public string Message { get; set; }
+        public object Result { get; set; }
+    }
+}

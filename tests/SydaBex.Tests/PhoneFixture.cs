@@ -1,0 +1,133 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Rg.Plugins.Popup.Services;
+using SydaBex.Host;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SydaBex.Tests
+{
+    /// <summary>
+    /// One phone for all tests, started as the Host starts it, with a fresh data folder; what it
+    /// prints is kept so tests can read it.
+    /// </summary>
+    public class PhoneFixture
+    {
+        readonly StringBuilder printed = new StringBuilder();
+
+        public Phone Phone { get; } = new Phone();
+
+        public PhoneFixture()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "SydaBex-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            Environment.SetEnvironmentVariable("SYDABEX_DATA", data);
+            Console.SetOut(TextWriter.Synchronized(new Capture(printed)));
+            Trace.Listeners.Add(new ConsoleTraceListener());
+            Phone.Start();
+            WaitForScreen(0, "Label \"Beira-Mar\"", 40);
+        }
+
+        class Capture : StringWriter
+        {
+            readonly StringBuilder target;
+
+            public Capture(StringBuilder target) => this.target = target;
+
+            public override void Write(char value)
+            {
+                lock (target)
+                    target.Append(value);
+            }
+
+            public override void Write(string value)
+            {
+                lock (target)
+                    target.Append(value);
+            }
+        }
+
+        public string Printed
+        {
+            get
+            {
+                lock (printed)
+                    return printed.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Where the output is now; what a test reads starts there.
+        /// </summary>
+        public int Mark => Printed.Length;
+
+        public string Since(int mark) => Printed.Substring(mark);
+
+        public void Run(params string[] commands)
+        {
+            foreach (var command in commands)
+                Phone.Run(command);
+        }
+
+        /// <summary>
+        /// Waits until the output since mark shows the text, and gives that output.
+        /// </summary>
+        public string WaitFor(int mark, string text, double seconds = 10)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!Since(mark).Contains(text))
+            {
+                Assert.True(DateTime.UtcNow < until, $"\"{text}\" did not show. Output:\n{Since(mark)}");
+                Thread.Sleep(50);
+            }
+            return Since(mark);
+        }
+
+        /// <summary>
+        /// Looks at the screen until it shows the text, and gives the output since mark.
+        /// </summary>
+        public string WaitForScreen(int mark, string text, double seconds = 10)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!Since(mark).Contains(text))
+            {
+                Assert.True(DateTime.UtcNow < until, $"\"{text}\" did not show. Output:\n{Since(mark)}");
+                Thread.Sleep(300);
+                Run("screen");
+            }
+            return Since(mark);
+        }
+
+        /// <summary>
+        /// Closes popups and modal pages, so the next test starts on HomeView.
+        /// </summary>
+        public void Home()
+        {
+            Phone.OnUi(() =>
+            {
+                while (PopupNavigation.Instance.PopupStack.Count > 0)
+                    PopupNavigation.Instance.PopAsync();
+                while (Phone.ModalStack.Count > 0)
+                    Phone.PopModalAsync();
+            });
+        }
+
+        public T OnUi<T>(Func<T> read)
+        {
+            T value = default;
+            Phone.OnUi(() => value = read());
+            return value;
+        }
+    }
+
+    [CollectionDefinition("phone")]
+    public class PhoneCollection : ICollectionFixture<PhoneFixture>
+    {
+    }
+}
