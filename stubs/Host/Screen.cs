@@ -40,7 +40,8 @@ namespace SydaBex.Host
 
         void Visit(Element element, int depth, List<Element> ancestors, List<(Element, int, Element[])> found)
         {
-            if (element is VisualElement visual && !visual.IsVisible)
+            // Hidden, or moved out of its place (as a menu slid off the screen).
+            if (element is VisualElement visual && (!visual.IsVisible || (visual.HeightRequest > 0 && Math.Abs(visual.TranslationY) > visual.HeightRequest)))
                 return;
             found.Add((element, depth, ancestors.ToArray()));
             ancestors.Add(element);
