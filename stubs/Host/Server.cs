@@ -126,6 +126,7 @@ namespace SydaBex.Host
                 return Text(404, "no such playlist");
             var page = int.TryParse(pageText, out var p) && p > 0 ? p : 1;
             var limit = int.TryParse(limitText, out var l) && l > 0 ? Math.Min(l, 100) : 10;
+            Console.WriteLine($"[dailymotion] playlist {id} page {page}");
             return Json(new JObject
             {
                 ["page"] = page,

@@ -6,6 +6,8 @@ using System.Text;
 using System.Threading;
 using Rg.Plugins.Popup.Services;
 using SydaBex.Host;
+using SydaBex.ViewModels;
+using SydaBex.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -116,6 +118,36 @@ namespace SydaBex.Tests
                 while (Phone.ModalStack.Count > 0)
                     Phone.PopModalAsync();
             });
+            // As after a new start: a failed load leaves the catalogue ignoring one tap, and a tap
+            // on it leaves it disabled for 0.7 s.
+            Catalogue.IsClick = true;
+            Thread.Sleep(800);
+        }
+
+        /// <summary>
+        /// The catalogue tab's view model of the HomeView on screen.
+        /// </summary>
+        public SoapOperaViewModel Catalogue => OnUi(() => (SoapOperaViewModel)((HomeView)Phone.App.MainPage).VM.Pages[0].ViewModel);
+
+        /// <summary>
+        /// Taps a novela's photo in the catalogue and waits for its episode list.
+        /// </summary>
+        public string OpenNovela(string photo)
+        {
+            var mark = Mark;
+            Run("tap https://media.example/capas/" + photo + ".jpg");
+            return WaitFor(mark, "== SoapOperaView ==");
+        }
+
+        /// <summary>
+        /// Opens the first episode of a novela, as a person would.
+        /// </summary>
+        public string OpenEpisode(string photo, string thumbnail)
+        {
+            OpenNovela(photo);
+            var mark = Mark;
+            Run("tap " + thumbnail);
+            return WaitFor(mark, "== SoapOperaDetailsView ==");
         }
 
         public T OnUi<T>(Func<T> read)
