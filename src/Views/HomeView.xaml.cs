@@ -143,15 +143,16 @@ namespace SydaBex.Views
             try
             {
                 // The first appearance only starts the count. After that, every third appearance
-                // reloads: update reaches 2, the reload runs, and the count restarts from 0 and
-                // then becomes 1.
+                // reloads: update reaches 2, the reload runs, and the count restarts from 0.
                 if (started && update == 2)
                 {
                     VM.Reload.Execute(null);
                     update = 0;
                 }
-
-                update++;
+                else
+                {
+                    update++;
+                }
                 started = true;
             }
             catch (Exception)

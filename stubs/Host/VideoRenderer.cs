@@ -1,6 +1,6 @@
 // Stand-in for the phone's video renderer: nothing is decoded here. Every video "loads" at once
 // and lasts 1 min 30 s; Status follows play and pause requests, and Position runs while playing,
-// stops at the end, and stays within the video when the app seeks.
+// stops at the end, and stays within the video when the app seeks. A closed player is unloaded.
 using System;
 using SydaBex.Controls.FormsVideoLibrary;
 using Xamarin.Forms;
@@ -49,13 +49,19 @@ namespace SydaBex.Host
 
             Device.StartTimer(Tick, () =>
             {
+                if (!shown())
+                {
+                    // Closed: the video is unloaded.
+                    player.Status = VideoStatus.NotReady;
+                    return false;
+                }
                 if (player.Status == VideoStatus.Playing)
                 {
                     player.Position += Tick;
                     if (player.Position >= player.Duration)
                         player.Status = VideoStatus.Paused;
                 }
-                return shown();
+                return true;
             });
         }
     }

@@ -40,7 +40,7 @@ namespace SydaBex.Tests
                 App.BaseUrl = served;
                 var mark = phone.Mark;
                 phone.Run("network off", "network on");
-                phone.WaitForScreen(mark, "Label \"Beira-Mar\"", 15);
+                phone.WaitForNewHome(mark);
             }
         }
 
@@ -137,7 +137,7 @@ namespace SydaBex.Tests
             finally
             {
                 phone.Run("network on");
-                phone.WaitForScreen(mark, "Label \"Beira-Mar\"", 15);
+                phone.WaitForNewHome(mark);
             }
         }
     }

@@ -33,7 +33,7 @@ namespace SydaBex.Tests
             Console.SetOut(TextWriter.Synchronized(new Capture(printed)));
             Trace.Listeners.Add(new ConsoleTraceListener());
             Phone.Start();
-            WaitForScreen(0, "Label \"Beira-Mar\"", 40);
+            WaitForNewHome(0);
         }
 
         class Capture : StringWriter
@@ -107,6 +107,16 @@ namespace SydaBex.Tests
         }
 
         /// <summary>
+        /// Waits until a new HomeView has loaded the catalogue, favourites and history.
+        /// </summary>
+        public void WaitForNewHome(int mark)
+        {
+            WaitForScreen(mark, "Label \"Beira-Mar\"", 40);
+            while (OnUi(() => ((HomeView)Phone.App.MainPage).VM.IssBusy))
+                Thread.Sleep(100);
+        }
+
+        /// <summary>
         /// Closes popups and modal pages, so the next test starts on HomeView.
         /// </summary>
         public void Home()
@@ -119,8 +129,9 @@ namespace SydaBex.Tests
                     Phone.PopModalAsync();
             });
             // As after a new start: a failed load leaves the catalogue ignoring one tap, and a tap
-            // on it leaves it disabled for 0.7 s.
+            // on it leaves it disabled for 0.7 s; the first tab shows.
             Catalogue.IsClick = true;
+            Run("tap menu_novela");
             Thread.Sleep(800);
         }
 
