@@ -10,9 +10,6 @@ namespace SydaBex.Tests
     [Collection("phone")]
     public class EpisodeTests
     {
-        const string Chapter1 = "https://media.example/rio-das-flores/capitulo1.jpg";
-        const string Dailymotion1 = "https://www.dailymotion.com/thumbnail/video/x7mare001";
-
         readonly PhoneFixture phone;
 
         public EpisodeTests(PhoneFixture phone)
@@ -37,7 +34,7 @@ namespace SydaBex.Tests
             AppSettings.IsUnityAds = true;
             try
             {
-                phone.Run("tap " + Chapter1);
+                phone.Run("tap " + PhoneFixture.Chapter1);
             }
             finally
             {
@@ -54,10 +51,10 @@ namespace SydaBex.Tests
         [Fact]
         public void DetailsShowTheEpisodeAndTheHeaderFollowsTheScroll()
         {
-            var shown = phone.OpenEpisode("rio-das-flores", Chapter1);
+            var shown = phone.OpenEpisode("rio-das-flores", PhoneFixture.Chapter1);
             Assert.Contains("Label #Title \"Capítulo - 1\"", shown);
             Assert.Contains("Label \"Rio das Flores, capítulo 1.\"", shown);
-            Assert.Contains("Image #BackdropPathImg [" + Chapter1 + "]", shown);
+            Assert.Contains("Image #BackdropPathImg [" + PhoneFixture.Chapter1 + "]", shown);
 
             var header = phone.OnUi(() =>
             {
@@ -71,7 +68,7 @@ namespace SydaBex.Tests
         [Fact]
         public void WatchSavesHistoryThenOpensThePlayerForItsCode()
         {
-            phone.OpenEpisode("mar-de-estrelas", Dailymotion1);
+            phone.OpenEpisode("mar-de-estrelas", PhoneFixture.Dailymotion1);
             var mark = phone.Mark;
             phone.Run("tap BackdropPath");
             phone.WaitFor(mark, "[dailymotion] the native player plays x7mare001");
@@ -83,7 +80,7 @@ namespace SydaBex.Tests
             phone.WaitFor(mark, "[youtube] the native player plays yt0001");
 
             phone.Home();
-            phone.OpenEpisode("rio-das-flores", Chapter1);
+            phone.OpenEpisode("rio-das-flores", PhoneFixture.Chapter1);
             mark = phone.Mark;
             phone.Run("tap BackdropPath");
             var shown = phone.WaitFor(mark, "== DrivePlayerView ==");
@@ -93,7 +90,7 @@ namespace SydaBex.Tests
         [Fact]
         public void DrivePlayerControlsTimeEndAndLeaving()
         {
-            phone.OpenEpisode("rio-das-flores", Chapter1);
+            phone.OpenEpisode("rio-das-flores", PhoneFixture.Chapter1);
             var mark = phone.Mark;
             phone.Run("tap BackdropPath");
             var shown = phone.WaitFor(mark, "== DrivePlayerView ==");
@@ -152,7 +149,7 @@ namespace SydaBex.Tests
         [Fact]
         public void FavouriteTogglesAndTheFavouritesTabListsIt()
         {
-            phone.OpenEpisode("rio-das-flores", Chapter1);
+            phone.OpenEpisode("rio-das-flores", PhoneFixture.Chapter1);
             var mark = phone.Mark;
             phone.Run("tap favorite");
             phone.WaitFor(mark, "[alert] Sucesso! | Adicionado com sucesso | OK");
@@ -165,7 +162,7 @@ namespace SydaBex.Tests
             mark = phone.Mark;
             phone.Run("tap menu_heart", "screen");
             Assert.Contains("Label \"Capítulo - 1\"", phone.Since(mark));
-            phone.Run("tap " + Chapter1);
+            phone.Run("tap " + PhoneFixture.Chapter1);
             phone.WaitFor(mark, "== SoapOperaDetailsView ==");
 
             // Toggled twice, the favourite is gone.

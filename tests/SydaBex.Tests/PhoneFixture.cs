@@ -21,6 +21,12 @@ namespace SydaBex.Tests
     /// </summary>
     public class PhoneFixture
     {
+        /// <summary>
+        /// The thumbnails of the first episode of a Drive and of a Dailymotion novela.
+        /// </summary>
+        public const string Chapter1 = "https://media.example/rio-das-flores/capitulo1.jpg";
+        public const string Dailymotion1 = "https://www.dailymotion.com/thumbnail/video/x7mare001";
+
         readonly StringBuilder printed = new StringBuilder();
 
         public Phone Phone { get; } = new Phone();

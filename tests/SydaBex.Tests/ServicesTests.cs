@@ -13,9 +13,6 @@ namespace SydaBex.Tests
     [Collection("phone")]
     public class ServicesTests
     {
-        const string Chapter1 = "https://media.example/rio-das-flores/capitulo1.jpg";
-        const string Dailymotion1 = "https://www.dailymotion.com/thumbnail/video/x7mare001";
-
         readonly PhoneFixture phone;
 
         public ServicesTests(PhoneFixture phone)
@@ -27,7 +24,7 @@ namespace SydaBex.Tests
         [Fact]
         public void DownloadAsksThenFetchesTheDailymotionFile()
         {
-            phone.OpenEpisode("mar-de-estrelas", Dailymotion1);
+            phone.OpenEpisode("mar-de-estrelas", PhoneFixture.Dailymotion1);
             var mark = phone.Mark;
             phone.Run("tap download");
             phone.WaitFor(mark, "[alert] Atenção! | Você realmente quer baixar esse vídeo? | Sim/Não");
@@ -42,7 +39,7 @@ namespace SydaBex.Tests
         [Fact]
         public void DownloadOfADriveVideoIsUnavailableAndNaoDoesNothing()
         {
-            phone.OpenEpisode("rio-das-flores", Chapter1);
+            phone.OpenEpisode("rio-das-flores", PhoneFixture.Chapter1);
             var mark = phone.Mark;
             phone.Run("tap download", "answer Não", "wait 0.3");
             Assert.DoesNotContain("[loading]", phone.Since(mark));
@@ -65,7 +62,7 @@ namespace SydaBex.Tests
         [Fact]
         public void ChromecastNoneThenListedAndCast()
         {
-            phone.OpenEpisode("mar-de-estrelas", Dailymotion1);
+            phone.OpenEpisode("mar-de-estrelas", PhoneFixture.Dailymotion1);
             var mark = phone.Mark;
             Environment.SetEnvironmentVariable("GOOGLECAST_RECEIVERS", null);
             phone.Run("tap chrome");
@@ -97,7 +94,7 @@ namespace SydaBex.Tests
         [Fact]
         public void SmartTvLaunchesWebVideoCastAndXCloses()
         {
-            phone.OpenEpisode("mar-de-estrelas", Dailymotion1);
+            phone.OpenEpisode("mar-de-estrelas", PhoneFixture.Dailymotion1);
             var mark = phone.Mark;
             phone.Run("tap smarttv");
             phone.WaitFor(mark, "== SelectDeviceView ==");
@@ -108,7 +105,7 @@ namespace SydaBex.Tests
             phone.Run("tap smarttv", "tap webvideocast");
             phone.WaitFor(mark, "[alert] Atenção! | Se você não tiver o WebVideoCast instalado");
             phone.Run("answer OK");
-            phone.WaitFor(mark, $"[webvideocast] opens {phone.Phone.Server.Address}media/x7mare001-720.mp4 | {Dailymotion1} | Mar de Estrelas - Capítulo 1");
+            phone.WaitFor(mark, $"[webvideocast] opens {phone.Phone.Server.Address}media/x7mare001-720.mp4 | {PhoneFixture.Dailymotion1} | Mar de Estrelas - Capítulo 1");
         }
 
         [Fact]
