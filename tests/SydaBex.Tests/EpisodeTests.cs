@@ -100,29 +100,25 @@ namespace SydaBex.Tests
 
             phone.WaitForScreen(mark, "#loadingSpinner stopped");
             mark = phone.Mark;
-            phone.Run("tap videoPlayer", "tap playPause", "wait 0.3", "screen");
-            shown = phone.Since(mark);
-            Assert.Contains("Image #playPause [play2.png]", shown);
-            Assert.Contains("VideoPlayer #videoPlayer Paused", shown);
+            phone.Run("tap videoPlayer", "tap playPause");
+            phone.WaitForScreen(mark, "Image #playPause [play2.png]");
+            Assert.Equal(Controls.FormsVideoLibrary.VideoStatus.Paused, phone.OnUi(() => player.Status));
 
             var before = phone.OnUi(() => player.Position);
             phone.Run("tap forward", "tap forward", "tap rewind");
             Assert.Equal(before + System.TimeSpan.FromSeconds(10), phone.OnUi(() => player.Position));
-            mark = phone.Mark;
-            phone.Run("wait 0.3", "screen");
-            Assert.Contains($"Label #timePosition \"0:{player.Position.Seconds}/1:30\"", phone.Since(mark));
+            phone.WaitForScreen(phone.Mark, $"Label #timePosition \"0:{phone.OnUi(() => player.Position).Seconds}/1:30\"");
 
             mark = phone.Mark;
-            phone.Run("tap playPause", "wait 0.3", "screen");
-            Assert.Contains("Image #playPause [pause.png]", phone.Since(mark));
+            phone.Run("tap playPause");
+            phone.WaitForScreen(mark, "Image #playPause [pause.png]");
 
             // At the end the button offers to play again, and play starts the video over.
-            phone.Run("tap forward", "tap forward", "tap forward", "tap forward", "tap forward", "tap forward", "tap forward", "tap forward", "tap forward", "wait 0.5");
             mark = phone.Mark;
-            phone.Run("screen");
-            Assert.Contains("Image #playPause [play2.png]", phone.Since(mark));
-            phone.Run("tap playPause", "wait 0.5");
-            Assert.Contains("[video] loads https://drive.example/rio-das-flores/capitulo1.mp4", phone.Since(mark));
+            phone.Run("tap forward", "tap forward", "tap forward", "tap forward", "tap forward", "tap forward", "tap forward", "tap forward", "tap forward");
+            phone.WaitForScreen(mark, "Image #playPause [play2.png]");
+            phone.Run("tap playPause");
+            phone.WaitFor(mark, "[video] loads https://drive.example/rio-das-flores/capitulo1.mp4");
             Assert.True(phone.OnUi(() => player.Position) < System.TimeSpan.FromSeconds(5));
 
             // The controls hide themselves after 5 s.
@@ -153,8 +149,8 @@ namespace SydaBex.Tests
             var mark = phone.Mark;
             phone.Run("tap favorite");
             phone.WaitFor(mark, "[alert] Sucesso! | Adicionado com sucesso | OK");
-            phone.Run("answer OK", "wait 0.3", "screen");
-            Assert.Contains("Image #favorite [ic_favorite2]", phone.Since(mark));
+            phone.Run("answer OK");
+            phone.WaitForScreen(mark, "Image #favorite [ic_favorite2]");
 
             phone.Home();
             var home = phone.OnUi(() => (HomeView)phone.Phone.App.MainPage);
@@ -169,8 +165,8 @@ namespace SydaBex.Tests
             mark = phone.Mark;
             phone.Run("wait 0.3", "tap favorite");
             phone.WaitFor(mark, "[alert] Sucesso! | Removido com sucesso | OK");
-            phone.Run("answer OK", "wait 0.3", "screen");
-            Assert.Contains("Image #favorite [ic_no_favorite]", phone.Since(mark));
+            phone.Run("answer OK");
+            phone.WaitForScreen(mark, "Image #favorite [ic_no_favorite]");
             Assert.Null(phone.OnUi(() => App.Database.CheckExistentYoutubeItem("https://drive.example/rio-das-flores/capitulo1.mp4")).Result);
             phone.Run("tap menu_novela");
         }
