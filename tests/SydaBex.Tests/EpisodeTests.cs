@@ -154,6 +154,7 @@ namespace SydaBex.Tests
 
             phone.Home();
             var home = phone.OnUi(() => (HomeView)phone.Phone.App.MainPage);
+            phone.WaitWhileHomeLoads();
             phone.OnUi(() => home.VM.Reload.ExecuteAsync()).Wait();
             mark = phone.Mark;
             phone.Run("tap menu_heart", "screen");
@@ -184,8 +185,7 @@ namespace SydaBex.Tests
                     phone.Phone.PopModalAsync();
                 });
                 System.Threading.Thread.Sleep(300);
-                while (phone.OnUi(() => home.VM.IssBusy))
-                    System.Threading.Thread.Sleep(50);
+                phone.WaitWhileHomeLoads();
             }
 
             // Find where the count stands: appear until a reload replaces the list.

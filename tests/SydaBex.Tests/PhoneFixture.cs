@@ -118,8 +118,16 @@ namespace SydaBex.Tests
         public void WaitForNewHome(int mark)
         {
             WaitForScreen(mark, "Label \"Beira-Mar\"", 40);
+            WaitWhileHomeLoads();
+        }
+
+        /// <summary>
+        /// Waits until HomeView's load or reload of its tabs has ended.
+        /// </summary>
+        public void WaitWhileHomeLoads()
+        {
             while (OnUi(() => ((HomeView)Phone.App.MainPage).VM.IssBusy))
-                Thread.Sleep(100);
+                Thread.Sleep(50);
         }
 
         /// <summary>
