@@ -143,7 +143,7 @@ namespace SydaBex.Host
         /// </summary>
         void Attach(Page page)
         {
-            foreach (var (element, _, _) in screen.Walk(page))
+            foreach (var (element, _) in screen.Walk(page))
             {
                 if (element is CarouselView carousel && carousels.Add(carousel))
                 {

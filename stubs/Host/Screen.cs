@@ -29,24 +29,24 @@ namespace SydaBex.Host
         readonly ConditionalWeakTable<ItemsView, Realized> realized = new ConditionalWeakTable<ItemsView, Realized>();
 
         /// <summary>
-        /// Each visible element of the page, with its depth and the elements above it.
+        /// Each visible element of the page, with the elements above it.
         /// </summary>
-        public List<(Element Element, int Depth, Element[] Ancestors)> Walk(Page page)
+        public List<(Element Element, Element[] Ancestors)> Walk(Page page)
         {
-            var found = new List<(Element, int, Element[])>();
-            Visit(page, 0, new List<Element>(), found);
+            var found = new List<(Element, Element[])>();
+            Visit(page, new List<Element>(), found);
             return found;
         }
 
-        void Visit(Element element, int depth, List<Element> ancestors, List<(Element, int, Element[])> found)
+        void Visit(Element element, List<Element> ancestors, List<(Element, Element[])> found)
         {
             // Hidden, or moved out of its place (as a menu slid off the screen).
             if (element is VisualElement visual && (!visual.IsVisible || (visual.HeightRequest > 0 && Math.Abs(visual.TranslationY) > visual.HeightRequest)))
                 return;
-            found.Add((element, depth, ancestors.ToArray()));
+            found.Add((element, ancestors.ToArray()));
             ancestors.Add(element);
             foreach (var child in Children(element))
-                Visit(child, depth + 1, ancestors, found);
+                Visit(child, ancestors, found);
             ancestors.RemoveAt(ancestors.Count - 1);
         }
 
@@ -184,7 +184,7 @@ namespace SydaBex.Host
             var text = new StringBuilder();
             text.AppendLine($"== {page.GetType().Name} ==");
             var shown = new HashSet<Element>();
-            foreach (var (element, _, ancestors) in Walk(page).Skip(1))
+            foreach (var (element, ancestors) in Walk(page).Skip(1))
             {
                 var line = Line(element);
                 if (line == null)
