@@ -102,7 +102,7 @@ namespace SydaBex.Tests
         public void YoutubeNovelaStaysOnThisMachineAndShowsTheError()
         {
             var mark = phone.Mark;
-            phone.Run("tap https://media.example/capas/coracao-de-ouro.jpg");
+            phone.Tap("https://media.example/capas/coracao-de-ouro.jpg");
             var shown = phone.WaitFor(mark, "[alert] Erro! | Essa novela esta com problemas", 20);
             Assert.Contains("proxy", shown);
             phone.Run("answer OK");
@@ -112,15 +112,17 @@ namespace SydaBex.Tests
         public void OtherCodeEmptyListAndNoInternetGiveTheirAlerts()
         {
             var mark = phone.Mark;
-            phone.Run("tap https://media.example/capas/vila-esperanca.jpg");
+            phone.Tap("https://media.example/capas/vila-esperanca.jpg");
             phone.WaitFor(mark, "[alert] Erro! | Essa novela está indisponível, atualize o app :( | OK");
             phone.Run("answer OK");
 
             // After a failure the next tap only re-arms the catalogue; the one after loads.
             mark = phone.Mark;
-            phone.Run("wait 0.8", "tap https://media.example/capas/sol-nascente.jpg", "wait 0.8");
+            phone.Run("wait 0.8");
+            phone.Tap("https://media.example/capas/sol-nascente.jpg");
+            phone.Run("wait 0.8");
             Assert.DoesNotContain("Estamos carregando a sua novela", phone.Since(mark));
-            phone.Run("tap https://media.example/capas/sol-nascente.jpg");
+            phone.Tap("https://media.example/capas/sol-nascente.jpg");
             phone.WaitFor(mark, "[alert] Erro! | Não está disponível no momento, tente daqui a 10 minutos. :( | OK");
             phone.Run("answer OK");
 

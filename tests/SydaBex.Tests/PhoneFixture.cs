@@ -155,12 +155,29 @@ namespace SydaBex.Tests
         public SoapOperaViewModel Catalogue => OnUi(() => (SoapOperaViewModel)((HomeView)Phone.App.MainPage).VM.Pages[0].ViewModel);
 
         /// <summary>
+        /// Taps as a person does, again while the Host says the target is disabled: the catalogue
+        /// refuses taps for 0.7 s after one, longer on a busy machine. Gives the mark before the
+        /// tap that was taken.
+        /// </summary>
+        public int Tap(string target, double seconds = 10)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (true)
+            {
+                var mark = Mark;
+                Run("tap " + target);
+                if (!Since(mark).Contains("is disabled") || DateTime.UtcNow > until)
+                    return mark;
+                Thread.Sleep(200);
+            }
+        }
+
+        /// <summary>
         /// Taps a novela's photo in the catalogue and waits for its episode list.
         /// </summary>
         public string OpenNovela(string photo)
         {
-            var mark = Mark;
-            Run("tap https://media.example/capas/" + photo + ".jpg");
+            var mark = Tap("https://media.example/capas/" + photo + ".jpg");
             return WaitFor(mark, "== SoapOperaView ==");
         }
 
