@@ -142,11 +142,10 @@ namespace SydaBex.Tests
                 while (Phone.ModalStack.Count > 0)
                     Phone.PopModalAsync();
             });
-            // As after a new start: a failed load leaves the catalogue ignoring one tap, and a tap
-            // on it leaves it disabled for 0.7 s; the first tab shows.
+            // As after a new start: a failed load leaves the catalogue ignoring one tap; the first
+            // tab shows. Tap waits out the 0.7 s a tap on the catalogue leaves it disabled.
             Catalogue.IsClick = true;
             Run("tap menu_novela");
-            Thread.Sleep(800);
         }
 
         /// <summary>
