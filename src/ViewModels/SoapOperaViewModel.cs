@@ -428,7 +428,7 @@ namespace SydaBex.ViewModels
 						var videoitem = new YoutubeItem
 						{
 							Author = categories.IconParental,
-                            Thumbnails = item.Thumbnails.GetWithHighestResolution().Url,
+                            Thumbnails = item.Thumbnails.First(t => t.Resolution == new Resolution(320, 180)).Url,
                             ChannelId = categories.IconEmissora,
 							Title = item.Title,
 							Description = item.Description,

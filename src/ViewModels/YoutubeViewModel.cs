@@ -56,7 +56,7 @@ namespace SydaBex.ViewModels
                     var youtubeItem = new YoutubeItem
                     {
                         Author = item.Author.ChannelTitle,
-                        Thumbnails = item.Thumbnails.GetWithHighestResolution().Url,
+                        Thumbnails = item.Thumbnails.First(t => t.Resolution == new Resolution(320, 180)).Url,
                         ChannelId = item.Author.ChannelId,
                         Title = item.Title,
                         Description = item.Description,
