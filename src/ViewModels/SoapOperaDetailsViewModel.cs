@@ -132,8 +132,9 @@ namespace SydaBex.ViewModels
             try
             {
                 // The whole lookup and the external launch run inside the main-thread callback, so
-                // the alert and LaunchApp come only after the URL has been resolved.
-                Device.BeginInvokeOnMainThread(async () =>
+                // the alert and LaunchApp come only after the URL has been resolved. It is awaited,
+                // so a failed lookup reaches the catch below.
+                await Device.InvokeOnMainThreadAsync(async () =>
                 {
                     // Each branch leaves its URL in CastUrl. A code that matches no case keeps
                     // whatever CastUrl already held, which is null until Init, Download or an

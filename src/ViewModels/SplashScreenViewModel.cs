@@ -49,7 +49,9 @@ namespace SydaBex.ViewModels
         {
             try
             {
-                MainThread.BeginInvokeOnMainThread(async () =>
+                // Awaited, so a failed request, an empty list or a failed decryption reaches the
+                // catch below.
+                await MainThread.InvokeOnMainThreadAsync(async () =>
                 {
                     string url = $"CategoryApps/1";
                     Response response = await _dataService.GetAsync<CategoryApp>(url, "CategoryApps", 100, false);

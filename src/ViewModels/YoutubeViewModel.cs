@@ -11,6 +11,7 @@ using YoutubeExplode.Videos;
 using YoutubeExplode.Channels;
 using YoutubeExplode.Common;
 using SydaBex.Models;
+using Microsoft.AppCenter.Crashes;
 
 namespace SydaBex.ViewModels
 {
@@ -38,8 +39,11 @@ namespace SydaBex.ViewModels
         {
             YoutubeItems = new ObservableCollection<YoutubeItem>();
             // The task is not awaited, so items are added after construction returns and appear as
-            // they arrive.
-            Load();
+            // they arrive; a failure is reported to App Center.
+            Load().ContinueWith(task => Crashes.TrackError(task.Exception.InnerException, new Dictionary<string, string>
+            {
+                { "Category", "LoadYoutube" }
+            }), TaskContinuationOptions.OnlyOnFaulted);
 
         }
 

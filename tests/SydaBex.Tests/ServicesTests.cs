@@ -156,11 +156,13 @@ namespace SydaBex.Tests
         [Fact]
         public async Task YoutubePlaylistFailsHereWithoutTakingTheAppDown()
         {
+            var mark = phone.Mark;
             var viewModel = phone.OnUi(() => new YoutubeViewModel());
+            phone.WaitFor(mark, "[crash] Category=LoadYoutube HttpRequestException");
             await Assert.ThrowsAsync<HttpRequestException>(() => viewModel.Load());
             Assert.Empty(viewModel.YoutubeItems);
 
-            var mark = phone.Mark;
+            mark = phone.Mark;
             phone.Run("tap menu_resume", "screen");
             Assert.Contains("CollectionView (0 items)", phone.Since(mark));
         }
