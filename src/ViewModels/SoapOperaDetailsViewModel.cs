@@ -71,7 +71,6 @@ namespace SydaBex.ViewModels
         public MvvmHelpers.Commands.Command<IReceiver> StartCastCommand { get; set; }
 
         public string CastUrl { get; set; }
-        private Boolean isDownloading = true;
         public Boolean menuInvisible = true;
         public SoapOperaDetailsViewModel(YoutubeItem video, Category category)
         {
@@ -271,6 +270,8 @@ namespace SydaBex.ViewModels
             var download = await Application.Current.MainPage.DisplayAlert("Atenção!", "Você realmente quer baixar esse vídeo?", "Sim", "Não");
             if (download)
             {
+                // Set once a download has been started; only then is the user told it is on its way.
+                var started = false;
                 try
                 {
 
@@ -285,6 +286,7 @@ namespace SydaBex.ViewModels
                             // check and no fallback to the second stream.
                             CastUrl = streamManifest.Streams[0].Url;
                             DownloadFile(CastUrl);
+                            started = true;
                             break;
                         case "3":
                             var videoInfoDaily = await apiService.GetDownloadUrlsAsync(Id);
@@ -296,6 +298,7 @@ namespace SydaBex.ViewModels
                             // The download starts with the API URL even when it is null. CastUrl
                             // keeps its previous value in that case.
                             DownloadFile(UrlDailyMotion);
+                            started = true;
 
                             break;
                         case "6":
@@ -327,7 +330,8 @@ namespace SydaBex.ViewModels
                 finally
                 {
                     Analytics.TrackEvent("VideoDownload");
-                    await Application.Current.MainPage.DisplayAlert("Sucesso!", "Seu vídeo está sendo baixado e ficará disponível para você na galeria :)", "OK");
+                    if (started)
+                        await Application.Current.MainPage.DisplayAlert("Sucesso!", "Seu vídeo está sendo baixado e ficará disponível para você na galeria :)", "OK");
                 }
 
                 UserDialogs.Instance.ShowLoading("");
@@ -352,8 +356,9 @@ namespace SydaBex.ViewModels
                 downloadManager.Start(file);
                 #endregion
 
-                // isDownloading is a field that starts true and is shared by every call. The loop
-                // only ends when it is set to false.
+                // isDownloading belongs to this call, so each download is polled until its own
+                // file ends.
+                Boolean isDownloading = true;
                 while (isDownloading)
                 {
                     isDownloading = IsDownloading(file);

@@ -6,6 +6,7 @@ using Plugin.DownloadManager;
 using Plugin.DownloadManager.Abstractions;
 using SydaBex.Models;
 using SydaBex.ViewModels;
+using SydaBex.Views;
 using Xunit;
 
 namespace SydaBex.Tests
@@ -45,7 +46,25 @@ namespace SydaBex.Tests
             Assert.DoesNotContain("[loading]", phone.Since(mark));
             phone.Run("wait 0.5", "tap download", "answer Sim");
             phone.WaitFor(mark, "[alert] Erro! | Indisponível para esse vídeo | OK");
+            phone.Run("wait 0.3");
+            Assert.DoesNotContain("Seu vídeo está sendo baixado", phone.Since(mark));
+        }
+
+        [Fact]
+        public void AYoutubeEpisodeThatCantBeReachedHereIsNeitherCastNorDownloaded()
+        {
+            // As a favourite saved while YouTube could be reached opens it.
+            phone.Phone.OnUi(() => phone.Phone.PushModalAsync(new SoapOperaDetailsView(new YoutubeItem { Id = "coracao0001", Title = "Coração de Ouro - Capítulo 1", MediaLink = "0" }, new Category { MediaLink = "0" })));
+            var mark = phone.Mark;
+            phone.Run("tap smarttv", "tap webvideocast");
+            phone.WaitFor(mark, "[alert] Atenção! | Ocorreu um erro ao transmitir, tente novamente mais tarde. | OK");
             phone.Run("answer OK");
+
+            phone.Run("tap download", "answer Sim");
+            phone.WaitFor(mark, "[crash] Category=DownloadVideo HttpRequestException");
+            phone.Run("wait 0.3");
+            Assert.DoesNotContain("Seu vídeo está sendo baixado", phone.Since(mark));
+            Assert.DoesNotContain("unhandled", phone.Since(mark));
         }
 
         [Fact]
