@@ -71,9 +71,8 @@ namespace SydaBex.Views {
                 if (optalert)
                 {
                     base.OnBackButtonPressed();
-                    Xamarin.Forms.DependencyService.Get<IOrientation>().RotateToPortrait();
-                    // The page leaves full screen here only by rotating to portrait;
-                    // ExitFullscreen is called from back_Clicked alone.
+                    // Leaves full screen and rotates to portrait, as back_Clicked does.
+                    exitfullscreen();
                     await PopupNavigation.Instance.PopAsync(true);
                 }
             });
@@ -90,10 +89,10 @@ namespace SydaBex.Views {
             if (EndFilm == true)
             {
                 //clean video and restart if clicked after no more video available
-                if (videoPlayer.Position.Minutes.ToString() == videoPlayer.Duration.Minutes.ToString())
+                if (videoPlayer.Position.Hours == videoPlayer.Duration.Hours && videoPlayer.Position.Minutes.ToString() == videoPlayer.Duration.Minutes.ToString())
                 {
-                    // End is detected only when minutes and seconds of Position and Duration
-                    // match; hours are ignored, so a video over an hour long can match early.
+                    // End is detected when hours, minutes and seconds of Position and Duration
+                    // match.
                     if (videoPlayer.Position.Seconds == videoPlayer.Duration.Seconds)
                     {
                         playPause.Source = "play2.png";
@@ -195,7 +194,8 @@ namespace SydaBex.Views {
         void videoPlayer_UpdateStatus(object sender, System.EventArgs e)
         {
             //video config
-            if (videoPlayer.Position.Minutes.ToString() == videoPlayer.Duration.Minutes.ToString()
+            if (videoPlayer.Position.Hours == videoPlayer.Duration.Hours
+                && videoPlayer.Position.Minutes.ToString() == videoPlayer.Duration.Minutes.ToString()
                 && videoPlayer.Position.Seconds == videoPlayer.Duration.Seconds)
             {
                 //end of the video = true

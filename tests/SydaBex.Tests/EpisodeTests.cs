@@ -131,6 +131,7 @@ namespace SydaBex.Tests
             Assert.Contains("== DrivePlayerView ==", phone.Since(mark));
             phone.Run("back", "answer Sim");
             shown = phone.WaitFor(mark, "== SoapOperaDetailsView ==");
+            Assert.Contains("[fullscreen] off", shown);
             Assert.Contains("[orientation] portrait", shown);
 
             mark = phone.Mark;
