@@ -15,6 +15,7 @@ namespace SydaBex.Models
         public string DomainApp { get; set; }
         public string PackageName { get; set; }
         public string Name { get; set; }
+        public string VersionApp { get; set; }
         public bool IsBlock { get; set; }
         public bool Maintenance { get; set; }
         public bool FixedMessage { get; set; }

@@ -62,8 +62,8 @@ namespace SydaBex.ViewModels
                     AppSettings.DomainApp = await DependencyService.Get<IDecrypt>().Decrypt(settings[0].AppSettings[0].DomainApp, PasswordHash);
 
                     AppSettings.PackageName = await DependencyService.Get<IDecrypt>().Decrypt(settings[0].AppSettings[0].PackageName, PasswordHash);
-                    AppSettings.Name = await DependencyService.Get<IDecrypt>().Decrypt(settings[0].AppSettings[0].AdMobBanner, PasswordHash);
-                    AppSettings.VersionApp = await DependencyService.Get<IDecrypt>().Decrypt(settings[0].AppSettings[0].Name, PasswordHash);
+                    AppSettings.Name = await DependencyService.Get<IDecrypt>().Decrypt(settings[0].AppSettings[0].Name, PasswordHash);
+                    AppSettings.VersionApp = await DependencyService.Get<IDecrypt>().Decrypt(settings[0].AppSettings[0].VersionApp, PasswordHash);
                     // IsBlock, Maintenance and FixedMessage are copied as stored, without
                     // decryption.
                     AppSettings.IsBlock = settings[0].AppSettings[0].IsBlock;
