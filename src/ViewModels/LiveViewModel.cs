@@ -70,10 +70,9 @@ namespace SydaBex.ViewModels
         /// </summary>
         private async void GoToNovelaDetails(YoutubeItem youtubeItem)
         {
-            // A tap that arrives while a push is running is dropped, and taps are re-enabled.
+            // A tap that arrives while a push is running is dropped; the push re-enables taps.
             if (!IsClick)
             {
-                IsClick = true;
                 return;
             }
 

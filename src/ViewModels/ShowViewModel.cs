@@ -86,10 +86,9 @@ namespace SydaBex.ViewModels
         private async void GoToNovelaDetails(YoutubeItem youtubeItem)
         {
 
-            // A tap during a push is dropped, and taps are re-enabled.
+            // A tap during a push is dropped; taps are re-enabled once the push completes.
             if (!IsClick)
             {
-                IsClick = true;
                 return;
             }
 

@@ -77,16 +77,14 @@ namespace SydaBex.ViewModels
             }
         }
         /// <summary>
-        /// Debounces taps: while a load is running, IsClick is false, so a second tap only resets
-        /// the flag and returns without loading again. Only the success paths set IsClick back to
-        /// true; failure paths leave it false, so the next tap after a failure is swallowed and the
-        /// one after that loads.
+        /// Debounces taps: while a load is running, IsClick is false, so a further tap returns
+        /// without loading again. Every path, success or failure, sets IsClick back to true when
+        /// the load ends.
         /// </summary>
         public async Task GoToNovelaDetails(Category category)
         {
             if (!IsClick)
             {
-                IsClick = true;
                 return;
             }
             IsClick = false;
@@ -269,6 +267,10 @@ namespace SydaBex.ViewModels
                 UserDialogs.Instance.ShowLoading("Essa novela está indisponível!", MaskType.Black);
                 UserDialogs.Instance.HideLoading();
                 await Application.Current.MainPage.DisplayAlert("Erro!", "Essa novela esta com problemas, informe ao administrador nos comentários do Google Play. :(", "OK");
+            }
+            finally
+            {
+                IsClick = true;
             }
            
         }

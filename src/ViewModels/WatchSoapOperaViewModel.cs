@@ -51,15 +51,14 @@ namespace SydaBex.ViewModels
         #region Métodos
 
         /// <summary>
-        /// IsClick is false while a details page is being pushed. A tap arriving then is dropped
-        /// and sets the flag back to true.
+        /// IsClick is false while a details page is being pushed. A tap arriving then is dropped;
+        /// the flag is set back to true once the push completes.
         /// </summary>
         async void GoToNovelaDetails(YoutubeItem youtubeItem)
         {
 
                 if (!IsClick)
                 {
-                    IsClick = true;
                     return;
 
                 }

@@ -116,18 +116,13 @@ namespace SydaBex.Tests
             phone.WaitFor(mark, "[alert] Erro! | Essa novela está indisponível, atualize o app :( | OK");
             phone.Run("answer OK");
 
-            // After a failure the next tap only re-arms the catalogue; the one after loads.
+            // After a failure the next tap loads.
             mark = phone.Mark;
-            phone.Run("wait 0.8");
-            phone.Tap("https://media.example/capas/sol-nascente.jpg");
-            phone.Run("wait 0.8");
-            Assert.DoesNotContain("Estamos carregando a sua novela", phone.Since(mark));
             phone.Tap("https://media.example/capas/sol-nascente.jpg");
             phone.WaitFor(mark, "[alert] Erro! | Não está disponível no momento, tente daqui a 10 minutos. :( | OK");
             phone.Run("answer OK");
 
             var catalogue = phone.Catalogue;
-            catalogue.IsClick = true;
             mark = phone.Mark;
             phone.Run("network off");
             try

@@ -142,9 +142,8 @@ namespace SydaBex.Tests
                 while (Phone.ModalStack.Count > 0)
                     Phone.PopModalAsync();
             });
-            // As after a new start: a failed load leaves the catalogue ignoring one tap; the first
-            // tab shows. Tap waits out the 0.7 s a tap on the catalogue leaves it disabled.
-            Catalogue.IsClick = true;
+            // As after a new start, the first tab shows. Tap waits out the 0.7 s a tap on the
+            // catalogue leaves it disabled.
             Run("tap menu_novela");
         }
 
