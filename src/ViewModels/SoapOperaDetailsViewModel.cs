@@ -260,8 +260,14 @@ namespace SydaBex.ViewModels
                 // Checked again after the change so the icon shows the new state.
                 await ExistFavorite();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var properties = new Dictionary<string, string>
+                {
+                    { "Category", "Favorite" }
+                };
+                Crashes.TrackError(ex, properties);
+                await Application.Current.MainPage.DisplayAlert("Erro!", "Não foi possível atualizar os favoritos, tente novamente mais tarde. :(", "OK");
             }
         }
 
@@ -488,6 +494,7 @@ namespace SydaBex.ViewModels
                     { "Chromecast", "StartCasting" }
                 };
                 Crashes.TrackError(e, properties);
+                UserDialogs.Instance.Alert("Ocorreu um erro ao transmitir, tente novamente mais tarde.", "Atenção!", "OK");
             };
         }
         #endregion ==================== End Media notification controls ==============================
