@@ -119,7 +119,6 @@ namespace SydaBex.ViewModels
                             if (clipvideos.Count > 0 && clipvideos != null)
                             {
                                 await Application.Current.MainPage.Navigation.PushModalAsync(new SoapOperaView(category, clipvideos));
-                                IsClick = true;
                                 return;
                                 }
                             else
@@ -204,7 +203,6 @@ namespace SydaBex.ViewModels
                         if (clipvideos.Count > 0 && clipvideos != null)
                         {
                             await Application.Current.MainPage.Navigation.PushModalAsync(new SoapOperaView(category, clipvideos));
-                            IsClick = true;
                             return;
                         }
                         else
@@ -231,7 +229,6 @@ namespace SydaBex.ViewModels
                             if (clipvideos.Count > 0 && clipvideos != null)
                             {
                                 await Application.Current.MainPage.Navigation.PushModalAsync(new SoapOperaView(category, clipvideos));
-                                IsClick = true;
                                 return;
                             }
                             else
