@@ -25,7 +25,7 @@ namespace SydaBex.ViewModels
 
         DataService dataService;
 
-        ObservableRangeCollection<AppPage> _age;
+        ObservableRangeCollection<AppPage> _pages;
 
         bool _isBusy;
 
@@ -68,8 +68,8 @@ namespace SydaBex.ViewModels
 
         public ObservableRangeCollection<AppPage> Pages
         {
-            get { return _age; }
-            set { SetProperty(ref _age, value); }
+            get { return _pages; }
+            set { SetProperty(ref _pages, value); }
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace SydaBex.ViewModels
 
 		string _message;
 
-		public ObservableRangeCollection<Category> Movies { get { return _age; } set { SetProperty(ref _age, value); } }
+		public ObservableRangeCollection<Category> Movies { get { return _movies; } set { SetProperty(ref _movies, value); } }
 		bool _alreadyInitialized;
 
 		public string Message { get { return _message; } set { SetProperty(ref _message, value); } }
@@ -54,17 +54,17 @@ namespace SydaBex.ViewModels
         public string PlayList { get; set; }
         public string MediaLink { get; set; }
 
-        ObservableRangeCollection<Category> _age;
-        bool _IsBusy;
+        ObservableRangeCollection<Category> _movies;
+        bool _IsLoading;
         bool _Click;
 
         public bool IsLoading
         {
-            get => _IsBusy;
+            get => _IsLoading;
 
             set
             {
-                SetProperty(ref _IsBusy, value);
+                SetProperty(ref _IsLoading, value);
             }
         }
         public bool IsClick
