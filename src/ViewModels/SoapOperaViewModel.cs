@@ -19,7 +19,6 @@ using YoutubeExplode.Videos.Streams;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;
 using System.Collections;
-using SydaBex.ViewModels;
 
 namespace SydaBex.ViewModels
 {
@@ -36,7 +35,7 @@ namespace SydaBex.ViewModels
 			apiService = new ApiService();
 
 
-			GoToNovela = new MvvmHelpers.Commands.Command<Category>(async (Category nove) => await GoToNovelaDetails(nove));
+			GoToNovela = new MvvmHelpers.Commands.Command<Category>(async (Category category) => await GoToNovelaDetails(category));
 			IsClick = true;
 			this.dataService = dataService;
 			Movies = new ObservableRangeCollection<Category>();
@@ -95,10 +94,10 @@ namespace SydaBex.ViewModels
                 MediaLink = category.MediaLink;
                 // The three Load*Novelas methods read IconParental and IconEmissora from this
                 // field, so it must be set before any of them runs.
-                categories = category;
+                this.category = category;
                 // Dailymotion page number, starting at 1; it is incremented inline in each later
                 // request.
-                var pagelimite = 1;
+                var page = 1;
                 // Connection is checked before any branch; without it the user gets the "no
                 // internet" alert instead of a fetch error.
                 if ((await apiService.CheckConnection()).IsSuccess)
@@ -137,7 +136,7 @@ namespace SydaBex.ViewModels
 
                         UserDialogs.Instance.Loading("Estamos carregando a sua novela, aguarda um momentinho :)", null, null, true, MaskType.Black);
                         var listdailymotionvideos = await apiService.SearchAsync(string.Format
-                            ("https://api.dailymotion.com/playlist/{0}/videos?fields=duration,id%2Cowner.created_time%2Cowner.username%2Ctitle%2Curl&page={1}&limit=100", PlayList,pagelimite));
+                            ("https://api.dailymotion.com/playlist/{0}/videos?fields=duration,id%2Cowner.created_time%2Cowner.username%2Ctitle%2Curl&page={1}&limit=100", PlayList,page));
 
                         foreach (var item in listdailymotionvideos)
                         {
@@ -151,7 +150,7 @@ namespace SydaBex.ViewModels
                         {
                            
                                 var listdailymotionvideos2 = await apiService.SearchAsync(string.Format
-                                  ("https://api.dailymotion.com/playlist/{0}/videos?fields=duration,id%2Cowner.created_time%2Cowner.username%2Ctitle%2Curl&page={1}&limit=100", PlayList, pagelimite=pagelimite+1));
+                                  ("https://api.dailymotion.com/playlist/{0}/videos?fields=duration,id%2Cowner.created_time%2Cowner.username%2Ctitle%2Curl&page={1}&limit=100", PlayList, page=page+1));
 
                                 if (listdailymotionvideos2.Count > 0 && listdailymotionvideos2 != null)
                                 {
@@ -164,7 +163,7 @@ namespace SydaBex.ViewModels
                                 {
 
                                     var listdailymotionvideos3 = await apiService.SearchAsync(string.Format
-                                      ("https://api.dailymotion.com/playlist/{0}/videos?fields=duration,id%2Cowner.created_time%2Cowner.username%2Ctitle%2Curl&page={1}&limit=100", PlayList, pagelimite=pagelimite+1));
+                                      ("https://api.dailymotion.com/playlist/{0}/videos?fields=duration,id%2Cowner.created_time%2Cowner.username%2Ctitle%2Curl&page={1}&limit=100", PlayList, page=page+1));
 
                                     if (listdailymotionvideos3.Count > 0 && listdailymotionvideos3 != null)
                                     {
@@ -177,7 +176,7 @@ namespace SydaBex.ViewModels
                                     {
 
                                         var listdailymotionvideos4 = await apiService.SearchAsync(string.Format
-                                          ("https://api.dailymotion.com/playlist/{0}/videos?fields=duration,id%2Cowner.created_time%2Cowner.username%2Ctitle%2Curl&page={1}&limit=100", PlayList, pagelimite=pagelimite+1));
+                                          ("https://api.dailymotion.com/playlist/{0}/videos?fields=duration,id%2Cowner.created_time%2Cowner.username%2Ctitle%2Curl&page={1}&limit=100", PlayList, page=page+1));
 
                                         if (listdailymotionvideos4.Count > 0 && listdailymotionvideos4 != null)
                                         {
@@ -338,9 +337,9 @@ namespace SydaBex.ViewModels
 						var videoitem = new YoutubeItem
 						{
 
-                            Author = categories.IconParental,
+                            Author = category.IconParental,
                             Thumbnails = "https://www.dailymotion.com/thumbnail/video/" + item.VideoId,
-                            ChannelId = categories.IconEmissora,
+                            ChannelId = category.IconEmissora,
 							Title = item.Title,
 							Description = "",
                             MediaLink = MediaLink,
@@ -384,9 +383,9 @@ namespace SydaBex.ViewModels
 						var videoitem = new YoutubeItem
 						{
 
-							Author = categories.IconParental,
+							Author = category.IconParental,
 							Thumbnails = item.Image,
-							ChannelId = categories.IconEmissora,
+							ChannelId = category.IconEmissora,
 							Title = "Capítulo - " + item.Chapter,
 							Description = item.Description,
 							Id = item.LinkVideo,
@@ -426,9 +425,9 @@ namespace SydaBex.ViewModels
 					{
 						var videoitem = new YoutubeItem
 						{
-							Author = categories.IconParental,
+							Author = category.IconParental,
                             Thumbnails = item.Thumbnails.First(t => t.Resolution == new Resolution(320, 180)).Url,
-                            ChannelId = categories.IconEmissora,
+                            ChannelId = category.IconEmissora,
 							Title = item.Title,
 							Description = item.Description,
 							Id = item.Id.Value,
@@ -494,13 +493,12 @@ namespace SydaBex.ViewModels
         /// duplicates every show. On failure it reports to App Center, shows AppSettings.Message
         /// and leaves the list as it was.
         /// </summary>
-        private async System.Threading.Tasks.Task LoadNovelas()
+        private async Task LoadNovelas()
         {
 
             try
             {
-                var categorysoapoperasdefault = "CategorySoapOperas";
-                var categorySoapOperas = (List<Category>)(await dataService.GetAsync<Category>(categorysoapoperasdefault, "Movies", 460, true)).Result;
+                var categorySoapOperas = (List<Category>)(await dataService.GetAsync<Category>("CategorySoapOperas", "Movies", 460, true)).Result;
 
                 Movies.AddRange(categorySoapOperas);
                 // items is filled from Movies after AddRange, so both hold the same shows in
@@ -518,13 +516,12 @@ namespace SydaBex.ViewModels
 								{ "Category", "LoadNovelas" }
 							};
                 Crashes.TrackError(ex, eventProperties);
-                List<Category> mylistanime = new List<Category>();
                 Message = AppSettings.Message;
-                Movies.AddRange(mylistanime);
+                Movies.AddRange(new List<Category>());
                 
             }
         }
 
-		Category categories;
+		Category category;
     }
 }
