@@ -131,8 +131,8 @@ namespace SydaBex.ViewModels
 
             if (value.Count > 0 && value != null)
             {
-                var saveFavorites = LoadFavoritesDataBase(value);
-                Histories.AddRange(saveFavorites);
+                var savedHistories = LoadHistoriesDataBase(value);
+                Histories.AddRange(savedHistories);
             }
         }
 
@@ -142,8 +142,8 @@ namespace SydaBex.ViewModels
 
             if (value.Count > 0 && value != null)
             {
-                var saveFavorites = LoadFavoritesDataBase(value);
-                Histories.AddRange(saveFavorites);
+                var savedHistories = LoadHistoriesDataBase(value);
+                Histories.AddRange(savedHistories);
             }
         }
 
@@ -151,9 +151,9 @@ namespace SydaBex.ViewModels
         /// Maps each non-null History row to a YoutubeItem. Rating, like, view and dislike counts
         /// are always set to 0 because history rows do not carry them.
         /// </summary>
-        public ObservableRangeCollection<YoutubeItem> LoadFavoritesDataBase(List<History> playlistVideos)
+        public ObservableRangeCollection<YoutubeItem> LoadHistoriesDataBase(List<History> playlistVideos)
         {
-            var LiveItemsList = new ObservableRangeCollection<YoutubeItem>();
+            var historyItems = new ObservableRangeCollection<YoutubeItem>();
 
             try
             {
@@ -161,7 +161,7 @@ namespace SydaBex.ViewModels
                 {
                     if (video != null)
                     {
-                        var YouTubeObjNew = new YoutubeItem
+                        var youtubeItem = new YoutubeItem
                         {
                             Author = video.Author,
                             Thumbnails = video.Thumbnails,
@@ -177,12 +177,12 @@ namespace SydaBex.ViewModels
                             DislikeCount = 0
                         };
 
-                        LiveItemsList.Add(YouTubeObjNew);
+                        historyItems.Add(youtubeItem);
                     }
 
                 }
 
-                return LiveItemsList;
+                return historyItems;
             }
             catch (Exception)
             {

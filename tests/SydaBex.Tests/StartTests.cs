@@ -41,7 +41,7 @@ namespace SydaBex.Tests
         public void HistoryRowsBecomeItemsWithoutNullsAndWithZeroCounts()
         {
             var viewModel = new ShowViewModel(new DataService());
-            var items = viewModel.LoadFavoritesDataBase(new System.Collections.Generic.List<History>
+            var items = viewModel.LoadHistoriesDataBase(new System.Collections.Generic.List<History>
             {
                 new History { Id = "a", Title = "Capítulo - 1", MediaLink = "6", ViewCount = 9, LikeCount = 3 },
                 null
