@@ -115,9 +115,9 @@ namespace SydaBex.ViewModels
                 await Download();
             });
 
-            StartCastCommand = new MvvmHelpers.Commands.Command<IReceiver>(async (IReceiver trip) =>
+            StartCastCommand = new MvvmHelpers.Commands.Command<IReceiver>(async (IReceiver receiver) =>
             {
-                await StartCasting(trip);
+                await StartCasting(receiver);
             });
             // The handler is empty. Download progress is read by polling in DownloadFile instead.
             CrossDownloadManager.Current.CollectionChanged += (sender, e) =>
@@ -145,14 +145,14 @@ namespace SydaBex.ViewModels
                             // Link code "0" resolves a playable URL from the video's stream
                             // manifest. The first stream is used unless its URL is null, in which
                             // case the second one is taken.
-                            StreamManifest streamManifestYoy = await youtube.Videos.Streams.GetManifestAsync(Id);
-                            if (streamManifestYoy.Streams[0].Url != null)
+                            StreamManifest streamManifest = await youtube.Videos.Streams.GetManifestAsync(Id);
+                            if (streamManifest.Streams[0].Url != null)
                             {
-                                CastUrl = streamManifestYoy.Streams[0].Url;
+                                CastUrl = streamManifest.Streams[0].Url;
                             }
                             else
                             {
-                                CastUrl = streamManifestYoy.Streams[1].Url;
+                                CastUrl = streamManifest.Streams[1].Url;
                             }
 
                             break;
