@@ -19,7 +19,7 @@ namespace SydaBex.Views {
         /// <summary>
         /// Static copy of the address so playPause_Clicked can reload the same video after it ends.
         /// </summary>
-        public static string url2;
+        public static string videoUrl;
 
         /// <summary>
         /// Static, so its value carries over into the next player opened; videoPlayer_UpdateStatus
@@ -33,7 +33,7 @@ namespace SydaBex.Views {
 
             videoPlayer.Source = VideoSource.FromUri(url);
 
-            url2 = url;
+            videoUrl = url;
 
             loadingSpinner.IsRunning = true;
 
@@ -67,8 +67,8 @@ namespace SydaBex.Views {
             // prompt runs on the main thread afterwards.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                var optalert = await DisplayAlert("Atenção!", "Você quer mesmo fechar o vídeo?", "Sim", "Não");
-                if (optalert)
+                var answer = await DisplayAlert("Atenção!", "Você quer mesmo fechar o vídeo?", "Sim", "Não");
+                if (answer)
                 {
                     base.OnBackButtonPressed();
                     // Leaves full screen and rotates to portrait, as back_Clicked does.
@@ -89,7 +89,7 @@ namespace SydaBex.Views {
             if (EndFilm == true)
             {
                 //clean video and restart if clicked after no more video available
-                if (videoPlayer.Position.Hours == videoPlayer.Duration.Hours && videoPlayer.Position.Minutes.ToString() == videoPlayer.Duration.Minutes.ToString())
+                if (videoPlayer.Position.Hours == videoPlayer.Duration.Hours && videoPlayer.Position.Minutes == videoPlayer.Duration.Minutes)
                 {
                     // End is detected when hours, minutes and seconds of Position and Duration
                     // match.
@@ -98,7 +98,7 @@ namespace SydaBex.Views {
                         playPause.Source = "play2.png";
 
                         //play again
-                        videoPlayer.Source = VideoSource.FromUri(url2);
+                        videoPlayer.Source = VideoSource.FromUri(videoUrl);
                         videoPlayer.Play();
                     }
                     else
@@ -187,7 +187,7 @@ namespace SydaBex.Views {
         bool UpdateTime()
         {
             // Fields are not zero-padded, so 1 minute 5 seconds of 42:30 shows as "1:5/42:30".
-            timePosition.Text = string.Format("{0}:{1}/{2}:{3}", videoPlayer.Position.Minutes.ToString(), videoPlayer.Position.Seconds.ToString(), videoPlayer.Duration.Minutes, videoPlayer.Duration.Seconds);
+            timePosition.Text = string.Format("{0}:{1}/{2}:{3}", videoPlayer.Position.Minutes, videoPlayer.Position.Seconds, videoPlayer.Duration.Minutes, videoPlayer.Duration.Seconds);
             return true;
         }
 
@@ -195,7 +195,7 @@ namespace SydaBex.Views {
         {
             //video config
             if (videoPlayer.Position.Hours == videoPlayer.Duration.Hours
-                && videoPlayer.Position.Minutes.ToString() == videoPlayer.Duration.Minutes.ToString()
+                && videoPlayer.Position.Minutes == videoPlayer.Duration.Minutes
                 && videoPlayer.Position.Seconds == videoPlayer.Duration.Seconds)
             {
                 //end of the video = true
@@ -219,7 +219,7 @@ namespace SydaBex.Views {
                 }
             }
 
-            timePosition.Text = string.Format("{0}:{1}/{2}:{3}", videoPlayer.Position.Minutes.ToString(), videoPlayer.Position.Seconds.ToString(), videoPlayer.Duration.Minutes, videoPlayer.Duration.Seconds);
+            timePosition.Text = string.Format("{0}:{1}/{2}:{3}", videoPlayer.Position.Minutes, videoPlayer.Position.Seconds, videoPlayer.Duration.Minutes, videoPlayer.Duration.Seconds);
 
             // The spinner stops on the first status other than NotReady, which also enables
             // ShowHide.
