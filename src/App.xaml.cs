@@ -84,7 +84,7 @@ namespace SydaBex
             // The same handler chain is registered again in OnStart, OnSleep and OnResume, and
             // when the network returns.
             OneSignal.Current.StartInit(AppSettings.OneSignalAppId)
-                .HandleNotificationReceived(OnNotificationRecevied)
+                .HandleNotificationReceived(OnNotificationReceived)
                 .HandleNotificationOpened(OnNotificationOpened)
                 .EndInit();
             OneSignal.Current.IdsAvailable(IdsAvailable);
@@ -106,15 +106,15 @@ namespace SydaBex
         void IdsAvailable(string userID, string pushToken)
         {
         }
-        private void OnNotificationRecevied(OSNotification notification)
+        private void OnNotificationReceived(OSNotification notification)
         {
             // Payloads without additional data are ignored. Only a "body" key is read, and its
             // value is only logged.
             if (notification.payload?.additionalData == null) return;
             if (notification.payload.additionalData.ContainsKey("body"))
             {
-                var colorHex = notification.payload.additionalData["body"].ToString();
-                System.Diagnostics.Debug.WriteLine("body " + colorHex);
+                var body = notification.payload.additionalData["body"].ToString();
+                System.Diagnostics.Debug.WriteLine("body " + body);
                 Device.BeginInvokeOnMainThread(() =>
                 {
                 });
@@ -133,7 +133,7 @@ namespace SydaBex
             // Handle when your app starts
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
             OneSignal.Current.StartInit(AppSettings.OneSignalAppId)
-                    .HandleNotificationReceived(OnNotificationRecevied)
+                    .HandleNotificationReceived(OnNotificationReceived)
                     .HandleNotificationOpened(OnNotificationOpened)
                     .EndInit();
             OneSignal.Current.IdsAvailable(IdsAvailable);
@@ -146,7 +146,7 @@ namespace SydaBex
         protected override void OnSleep()
         {
             OneSignal.Current.StartInit(AppSettings.OneSignalAppId)
-                   .HandleNotificationReceived(OnNotificationRecevied)
+                   .HandleNotificationReceived(OnNotificationReceived)
                    .HandleNotificationOpened(OnNotificationOpened)
                    .EndInit();
             OneSignal.Current.IdsAvailable(IdsAvailable);
@@ -155,7 +155,7 @@ namespace SydaBex
         protected override void OnResume()
         {
             OneSignal.Current.StartInit(AppSettings.OneSignalAppId)
-                  .HandleNotificationReceived(OnNotificationRecevied)
+                  .HandleNotificationReceived(OnNotificationReceived)
                   .HandleNotificationOpened(OnNotificationOpened)
                   .EndInit();
             OneSignal.Current.IdsAvailable(IdsAvailable);
@@ -181,7 +181,7 @@ namespace SydaBex
                     CrossMTAdmob.Current.AdsId = AppSettings.Ad_Unit_ADS;
 
                     OneSignal.Current.StartInit(AppSettings.OneSignalAppId)
-                        .HandleNotificationReceived(OnNotificationRecevied)
+                        .HandleNotificationReceived(OnNotificationReceived)
                         .HandleNotificationOpened(OnNotificationOpened)
                         .EndInit();
                     OneSignal.Current.IdsAvailable(IdsAvailable);

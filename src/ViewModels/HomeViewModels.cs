@@ -162,7 +162,7 @@ namespace SydaBex.ViewModels
             }
         }
 
-        public bool CanExecuteSubmit(object tr)
+        public bool CanExecuteSubmit(object parameter)
         {
             return !IssBusy;
         }

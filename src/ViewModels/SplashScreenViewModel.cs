@@ -53,7 +53,7 @@ namespace SydaBex.ViewModels
                 // catch below.
                 await MainThread.InvokeOnMainThreadAsync(async () =>
                 {
-                    string url = $"CategoryApps/1";
+                    string url = "CategoryApps/1";
                     Response response = await _dataService.GetAsync<CategoryApp>(url, "CategoryApps", 100, false);
                     // Only index 0 of the list and of its AppSettings is read. An empty list
                     // throws on the next line.

@@ -69,7 +69,7 @@ namespace SydaBex.ViewModels
 
         #endregion
 
-        #region Proriedades
+        #region Propriedades
 
         private ObservableRangeCollection<YoutubeItem> _youtubeItems;
         private bool _Click;

@@ -126,8 +126,8 @@ namespace SydaBex.Views
                 if (answer)
                 {
                     base.OnBackButtonPressed();
-                    var appCus = Xamarin.Forms.DependencyService.Get<ICloseApplication>();
-                    appCus?.CloseApp();
+                    var closeApplication = Xamarin.Forms.DependencyService.Get<ICloseApplication>();
+                    closeApplication?.CloseApp();
                 }
             });
             // Returning true cancels the default back navigation right away. The app closes only
